@@ -27,6 +27,7 @@ public class Blocker : MonoBehaviour {
 			// toBack subtracts z_offset where toFront adds it. Both stay unset unless canHideBunny
 			// is true.
 			toBack.z = (game.level.Length - toBack.y) * -0.001f - z_offset;
+			StartCoroutine(MyUpdate());
 		}
 	}
 	

@@ -395,12 +395,18 @@ public class Bunny : MonoBehaviour
 			switch (inputType)
 			{
 				case InputType.Swipe:
+				case InputType.SwipeKeyboard:
 					InputTouchSwipe();
+					break;
+				case InputType.Keyboard:
 					break;
 				default:
 					InputTouch();
 					break;
 			}
+			// Keyboard, SwipeKeyboard and JoystickKeyboard also take the arrow keys.
+			if (inputType >= InputType.Keyboard)
+				InputKeyboard();
 		}
 
 		Level level = GameCtrl.Instance.level;
@@ -642,7 +648,7 @@ public class Bunny : MonoBehaviour
 		if (powerupItem != null)
 		{
 			MonoBehaviour powerup = null;
-			switch (powerupItem.type)
+			switch (powerupItem.Type)
 			{
 			case PowerupType.SpeedBoost:
 				powerup = GetComponent<SpeedBoostPowerup>();
@@ -832,7 +838,7 @@ public class Bunny : MonoBehaviour
 		if (box.Raycast(ray, out hit, 100f))
 		{
 			raft = box.gameObject;
-			raftVehicle = GetComponent<Vehicle>();
+			raftVehicle = box.GetComponent<Vehicle>();
 		}
 	}
 	void TestRaft()

@@ -344,6 +344,7 @@ public class EditorLevel : Level
 						}
 						Collectible cs = col.GetComponent<Collectible> ();
 						cs.type = c.type;
+						cs.id = j;
 					}
 				}
 				
@@ -380,6 +381,7 @@ public class EditorLevel : Level
 						pt.localPosition = new Vector3 (Random.Range (p.range.x, p.range.y) * 2 - 512, 0, -0.2f);
 						PowerupItem ps = pt.GetComponent<PowerupItem> ();
 						ps.Type = p.type;
+						ps.id = j;
 					}
 				}
 				

@@ -45,9 +45,9 @@ public class LevelData
     [XmlElement("Lane")]
     public List<Lane> Lanes
     {
-        // Returning null for an empty list makes XmlSerializer write no Lane elements at all,
-        // matching the rule that empty lists stay out of the XML.
-        get { return lanes != null && lanes.Count > 0 ? lanes : null; }
+        // An empty list writes no Lane elements at all, matching the rule that empty lists stay
+        // out of the XML. The reader fills the list it gets back here, so this returns it as is.
+        get { return lanes; }
         set { lanes = value; }
     }
 
@@ -92,6 +92,7 @@ public class LevelData
     [System.Serializable]
     public class Obstacle
     {
+        [XmlType("ObstacleType")]
         public enum Type
         {
             Bridge,
@@ -109,6 +110,7 @@ public class LevelData
     [System.Serializable]
     public class Blocker
     {
+        [XmlType("BlockerType")]
         public enum Type
         {
             BlockerCountryBush,
@@ -136,6 +138,7 @@ public class LevelData
     [System.Serializable]
     public class Lane
     {
+        [XmlType("LaneType")]
         public enum Type
         {
             Street,
@@ -270,11 +273,12 @@ public class LevelData
         [XmlArray("Collectibles"), XmlArrayItem("Item")]
         public List<CollectItem> Collectibles
         {
-            // Null for an empty list, so no empty Collectibles element is written; the same holds
-            // for Powerups, Obstacles and Blockers.
-            get { return collectibles != null && collectibles.Count > 0 ? collectibles : null; }
+            // ShouldSerializeCollectibles keeps an empty list from writing an empty Collectibles
+            // element; the same holds for Powerups, Obstacles and Blockers.
+            get { return collectibles; }
             set { collectibles = value; }
         }
+        public bool ShouldSerializeCollectibles() { return collectibles != null && collectibles.Count > 0; }
 
         [XmlIgnore] public List<PowerupItem> powerups;
 
@@ -282,9 +286,10 @@ public class LevelData
         [XmlArray("Powerups"), XmlArrayItem("Item")]
         public List<PowerupItem> Powerups
         {
-            get { return powerups != null && powerups.Count > 0 ? powerups : null; }
+            get { return powerups; }
             set { powerups = value; }
         }
+        public bool ShouldSerializePowerups() { return powerups != null && powerups.Count > 0; }
 
 		[XmlIgnore] public List<Obstacle> obstacles;
 
@@ -292,9 +297,10 @@ public class LevelData
         [XmlArray("Obstacles"), XmlArrayItem("Item")]
         public List<Obstacle> Obstacles
         {
-            get { return obstacles != null && obstacles.Count > 0 ? obstacles : null; }
+            get { return obstacles; }
             set { obstacles = value; }
         }
+        public bool ShouldSerializeObstacles() { return obstacles != null && obstacles.Count > 0; }
 
 		[XmlIgnore] public List<Blocker> blockers;
 
@@ -302,9 +308,10 @@ public class LevelData
         [XmlArray("Blockers"), XmlArrayItem("Item")]
         public List<Blocker> Blockers
         {
-            get { return blockers != null && blockers.Count > 0 ? blockers : null; }
+            get { return blockers; }
             set { blockers = value; }
         }
+        public bool ShouldSerializeBlockers() { return blockers != null && blockers.Count > 0; }
     }
 
 }

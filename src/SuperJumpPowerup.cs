@@ -19,7 +19,7 @@ public class SuperJumpPowerup : Powerup
 
 	protected override void UpdateStep()
 	{
-		if (this.owner.state == BunnyState.Idle)
+		if (this.owner.state == Bunny.State.Run)
 		{
 			base.enabled = false;
 		}
