@@ -338,6 +338,9 @@ public class Host
 			Print("text " + Name(t, names) + ": " + t.text.Replace("\n", " / "));
 		foreach (var s in sprites)
 			Print("sprite " + Name(s, names) + ": " + s.spriteName);
+		// Downloaded pictures: a sprite made from a texture, a renderer showing one.
+		foreach (Component c in All<tk2dBaseSprite>().Where(s => s.texture != null).Cast<Component>().Concat(All<MeshRenderer>().Where(r => r.material.mainTexture != null)))
+			Print("image " + Shown(c.transform.parent) + "/" + Shown(c));
 		foreach (var i in All<tk2dUITextInput>().Where(i => !string.IsNullOrEmpty(i.Text)))
 			Print("input " + Shown(i) + ": " + i.Text);
 		foreach (var b in All<tk2dUIProgressBar>())

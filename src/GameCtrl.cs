@@ -603,8 +603,6 @@ public class GameCtrl : MonoBehaviour {
                 ld.lastUserTime = float.MaxValue;
             }
         }
-
-		GetComponent<SaveData>().SponsorRewards += PlayerPrefs.GetInt(Encrypt("SponsorRewards"), 0);
     }
 
 	private void LoadGameRalvirel() {
