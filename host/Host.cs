@@ -357,7 +357,8 @@ public class Host
 		{
 			var o = (OptionsMenu)mm.options;
 			var clip = o.music != null ? o.music.clip : null;
-			Print("music: " + (clip != null ? clip.name : "-") + " (sound " + (o.sound != null && o.sound.mute ? "off" : "on") + ", music " + (o.music != null && o.music.mute ? "off" : "on") + ")");
+			Print("music: " + (clip != null ? clip.name : "-") + " (sound " + (o.sound != null && o.sound.mute ? "off" : "on") + ", music " + (o.music != null && o.music.mute ? "off" : "on") + ")"
+				+ (o.music != null && o.music.GetComponent<AudioLowPassFilter>().enabled ? " low-pass" : ""));
 		}
 		if (AudioSource.played.Count > 0)
 			Print("sounds: " + string.Join(", ", AudioSource.played));

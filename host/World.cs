@@ -326,6 +326,7 @@ partial class MainScene
 		Set(m, "chubbyStarsEnd", new Vector3(1500, BonusY, -1));
 		Set(m, "chubbyStarsDuration", 1f);
 		var flash = Make.With<tk2dSprite>("flashScreen", go, 0, BonusY);
+		flash.SetSprite("flash");
 		flash.color = new Color(1, 0, 0, 0);
 		flash.gameObject.SetActive(false);
 		Set(m, "flashScreen", flash);
