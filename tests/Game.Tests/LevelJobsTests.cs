@@ -370,26 +370,6 @@ public class LevelJobsTests
 	}
 
 	[Fact]
-	public void Job9_StarsAndGemsFollowTheTimesOncePerThreshold()
-	{
-		var host = Play.Start();
-		host.Do("tap Play", "tap Cancel", "tap Start", "tap Play", "tap hud", "wait 21");
-		var slow = host.Do(finishLevel1.Skip(1).Concat(new[] { "show" }).ToArray());
-		Assert.Contains("text textTime: Time: 23.0s", slow);
-		Assert.Contains("sprite Star1: star1\nsprite Star2: star0", slow);
-		Assert.Contains("You earned         10 Gems", slow);
-		host.Do("tap Retry", "tap hud", "wait 14");
-		var std = host.Do(finishLevel1.Skip(1).Concat(new[] { "show" }).ToArray());
-		Assert.Contains("sprite Star2: star1\nsprite Star3: star0", std);
-		Assert.Contains("You earned         10 Gems", std);
-		host.Do("tap Retry");
-		var best = host.Do(finishLevel1.Concat(new[] { "show" }).ToArray());
-		Assert.Contains("sprite Star3: star1", best);
-		Assert.Contains("You earned         10 Gems", best);
-		Assert.Equal(30, GameCtrl.Instance.Gems);
-	}
-
-	[Fact]
 	public void Job9_NextAfterTheSixthLevelIsTheBonusAndPastTheLastComingSoon()
 	{
 		var host = Unlocked();

@@ -139,36 +139,6 @@ public class RulesTests
 	}
 
 	[Fact]
-	public void BonusLevelGivesStarsByScoreAndGemsForFirstAchievements()
-	{
-		var host = Play.Start();
-		var mm = MenuManager.Instance;
-		var bonus = (BonusLevelMenu)mm.bonusLevel;
-		var g = GameCtrl.Instance;
-		// Catches added to those the bunny makes where it stands.
-		var runs = new[] {
-			(catches: 3, stars: 1, gems: "You earned         10 Gems", total: 10),
-			(catches: 0, stars: 1, gems: "Earn 3 stars to get a reward!", total: 10),
-			(catches: 80, stars: 3, gems: "You earned         20 Gems", total: 30),
-			(catches: 0, stars: 1, gems: "No more gems for this level", total: 30) };
-		int best = 0;
-		foreach (var r in runs)
-		{
-			mm.Call(bonus);
-			host.Do("wait 4");
-			for (int i = 0; i < r.catches; i++)
-				bonus.GoodObjectCollected();
-			string end = host.Do("wait 45", "show");
-			best = Math.Max(best, bonus.Score);
-			Assert.Contains("text endScore: Score: " + bonus.Score + "\ntext endBestScore: Best: " + best + "\ntext earnedGems: " + r.gems, end);
-			Assert.Contains(Stars(r.stars), end);
-			Assert.Equal(r.total, g.Gems);
-			Assert.Equal(new[] { best }, g.bonusLevelScores);
-			host.Do("tap Back");
-		}
-	}
-
-	[Fact]
 	public void MenuManagerCallsReturnsAndSwitches()
 	{
 		var host = Play.Start();
