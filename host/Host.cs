@@ -335,7 +335,7 @@ public class Host
 		var sprites = All<tk2dBaseSprite>().Where(s => !string.IsNullOrEmpty(s.spriteName)).ToList();
 		var names = texts.Select(t => Shown(t)).Concat(sprites.Select(s => Shown(s))).ToList();
 		foreach (var t in texts)
-			Print("text " + Name(t, names) + ": " + t.text.Replace("\n", " / "));
+			Print("text " + Name(t, names) + ": " + t.text.Replace("\n", " / ") + (t.color == Color.red ? " (red)" : t.color != Color.white ? string.Format(CultureInfo.InvariantCulture, " (colour {0:0.##},{1:0.##},{2:0.##},{3:0.##})", t.color.r, t.color.g, t.color.b, t.color.a) : ""));
 		foreach (var s in sprites)
 			Print("sprite " + Name(s, names) + ": " + s.spriteName);
 		// Downloaded pictures: a sprite made from a texture, a renderer showing one.
@@ -368,7 +368,10 @@ public class Host
 		{
 			var p = bunny.transform.position;
 			var lanes = All<Lane>().ToList();
-			Print(string.Format(CultureInfo.InvariantCulture, "bunny: ({0:0},{1:0}) {2} lane {3}", p.x, p.y, bunny.state, bunny.lane != null ? lanes.IndexOf(bunny.lane).ToString() : "-"));
+			Print(string.Format(CultureInfo.InvariantCulture, "bunny: ({0:0},{1:0}) {2} lane {3}", p.x, p.y, bunny.state, bunny.lane != null ? lanes.IndexOf(bunny.lane).ToString() : "-") + (bunny.model.gameObject.activeSelf ? "" : " model hidden"));
+			Print(string.Format(CultureInfo.InvariantCulture, "camera: ({0:0},{1:0})", Camera.main.transform.position.x, Camera.main.transform.position.y));
 		}
+		foreach (var map in All<MapMenu>())
+			Print(string.Format(CultureInfo.InvariantCulture, "map camera: ({0:0},{1:0}) zoom {2:0.00}", map.guiCamera.transform.position.x, map.guiCamera.transform.position.y, map.guiCamera.ZoomFactor));
 	}
 }

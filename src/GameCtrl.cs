@@ -305,7 +305,7 @@ public class GameCtrl : MonoBehaviour {
         isPaused = false;
 		isRunning = false;
 
-        items = shopItems;
+        items = new ShopItems { threeSeconds = shopItems.threeSeconds, speedBoost = shopItems.speedBoost, babyMagnet = shopItems.babyMagnet, slowTraffic = shopItems.slowTraffic };
         timer = items.threeSeconds ? -3f : 0f;
 
 		Camera.main.transform.position = new Vector3(0.0f,200.0f,-20.0f);		

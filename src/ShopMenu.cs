@@ -20,7 +20,7 @@ public class ShopMenu : Menu
 	public int				slowTrafficPrice;
 	public int				slowTrafficCurrency;
 
-	// Opened from the HUD during a run: Play and Back return to the run.
+	// Opened from the HUD during a run: Play and Back return to the run, and what is bought or sold counts in it at once.
 	private bool			inGame;
 
 	protected override void OnEnable()
@@ -58,18 +58,24 @@ public class ShopMenu : Menu
 	{
 		ShopItems items = GameCtrl.Instance.shopItems;
 		items.speedBoost = BuyOrSell(items.speedBoost, speedBoostPrice, speedBoostCurrency);
+		if (inGame)
+			GameCtrl.Instance.items.speedBoost = items.speedBoost;
 	}
 
 	public void OnBabyMagnet()
 	{
 		ShopItems items = GameCtrl.Instance.shopItems;
 		items.babyMagnet = BuyOrSell(items.babyMagnet, babyMagnetPrice, babyMagnetCurrency);
+		if (inGame)
+			GameCtrl.Instance.items.babyMagnet = items.babyMagnet;
 	}
 
 	public void OnSlowTraffic()
 	{
 		ShopItems items = GameCtrl.Instance.shopItems;
 		items.slowTraffic = BuyOrSell(items.slowTraffic, slowTrafficPrice, slowTrafficCurrency);
+		if (inGame)
+			GameCtrl.Instance.items.slowTraffic = items.slowTraffic;
 	}
 
 	public void OnMoreGems()

@@ -255,11 +255,8 @@ public class LevelJobsTests
 	public void Job6_TimerTurnsRedPastTheBestTimeAndHidesPastTheStandardTime()
 	{
 		var host = Play.Start();
-		host.Do("tap Play", "tap Cancel", "tap Start", "tap Play", "tap hud", "wait 9");
-		var timer = GameCtrl.Instance.timerText;
-		Assert.Equal(Color.white, timer.color);
-		Assert.Contains("text timerText: 11.0s", host.Do("wait 2", "show"));
-		Assert.Equal(Color.red, timer.color);
+		Assert.DoesNotContain("(red)", host.Do("tap Play", "tap Cancel", "tap Start", "tap Play", "tap hud", "wait 9", "show"));
+		Assert.Contains("text timerText: 11.0s (red)", host.Do("wait 2", "show"));
 		Assert.DoesNotContain("timerText", host.Do("wait 10", "show"));
 	}
 
@@ -305,6 +302,9 @@ public class LevelJobsTests
 		var magnet = Hops(host, 5);
 		Assert.Contains("text itemsText: 2/3", magnet);
 		Assert.True(At(magnet)[1] < 500);
+		// Picked up at 3.3 s, the magnet ends after its 8 s.
+		host.Do("wait 8");
+		Assert.False(GameCtrl.Instance.items.babyMagnet);
 
 		host.Do("tap Pause", "tap Quit");
 		Run(host, "8");
@@ -321,6 +321,7 @@ public class LevelJobsTests
 		var pad = Hops(host, 5);
 		Assert.Contains("sounds: collect, jump", pad);
 		Assert.Contains(") Fall lane", pad);
+		Assert.False(GameCtrl.Instance.items.slowTraffic);
 
 		host.Do("tap Pause", "tap Quit");
 		Run(host, "2");
