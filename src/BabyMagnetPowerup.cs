@@ -5,7 +5,7 @@ public class BabyMagnetPowerup : Powerup {
 	{
 		get
 		{
-			return PowerupType.SpeedBoost;
+			return PowerupType.BabyMagnet;
 		}
 	}
 	

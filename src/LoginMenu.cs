@@ -78,7 +78,7 @@ public class LoginMenu : Menu
 	}
 	
 	/// <summary>
-	/// On failure the error is shown and the loading overlay hidden; on success the session id is
+	/// The loading overlay is hidden; on failure the error is shown, on success the session id is
 	/// saved so MainMenu can restore it on the next start.
 	/// </summary>
 	private void OnLoginDone(Ralvirel.Login obj)
@@ -93,6 +93,7 @@ public class LoginMenu : Menu
 		{
 			notRegisteredContent.SetActive(true);
 			thankYouContent.SetActive(false);
+			GameCtrl.Instance.loading.SetActive(false);
 			PlayerPrefs.SetString("SessionID", GameCtrl.Instance.sessionID);
 			Return();
 			// OnLoggedIn is sent after Return, so the target receives it once this menu has been

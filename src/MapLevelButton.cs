@@ -99,9 +99,11 @@ public class MapLevelButton : MonoBehaviour
         if (Unlocked)
         {
             int level = int.Parse(name);
-            // Same mapping as a click but with the last argument false, and it always uses the
-            // regular level path.
-            MapMenu.Instance.LevelSelected(level * 2 - 2, levelNumber, numStars, false);
+            // Same mapping and paths as a click but with the last argument false.
+            if (levelNumber > 0)
+                MapMenu.Instance.LevelSelected(level * 2 - 2, levelNumber, numStars, false);
+            else
+                MapMenu.Instance.BonusLevelSelected(level * 2 - 2, levelNumber, numStars, false);
         }
     }
 }

@@ -19,6 +19,8 @@ public class Powerup : MonoBehaviour
 
 	private bool disableOnAwake;
 
+	private bool flashing;
+
 	public virtual PowerupType Type
 	{
 		get
@@ -55,8 +57,9 @@ public class Powerup : MonoBehaviour
 		{
 			this.owner.RemoveImmortality();
 		}
-		if (this.timeLeft < this.flashingBefore)
+		if (this.flashing)
 		{
+			this.flashing = false;
 			this.owner.RemoveFlashing();
 		}
 	}
@@ -71,6 +74,7 @@ public class Powerup : MonoBehaviour
 		if (this.prevTimeLeft > this.flashingBefore && this.timeLeft < this.flashingBefore)
 		{
 			this.owner.AddFlashing();
+			this.flashing = true;
 		}
 		this.UpdateStep();
 		this.prevTimeLeft = this.timeLeft;

@@ -6,7 +6,7 @@ public class SlowTrafficPowerup : Powerup
 	{
 		get
 		{
-			return PowerupType.SpeedBoost;
+			return PowerupType.SlowTraffic;
 		}
 	}
 
