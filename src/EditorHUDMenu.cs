@@ -38,6 +38,7 @@ public class EditorHUDMenu : Menu
 
 		materials.gameObject.SetActive(false);
 
+		pageIndex = 0;
 		for (int i = 0; i < pages.Length; i++)
 		{
 			if (i == 0)

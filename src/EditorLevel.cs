@@ -683,7 +683,8 @@ public class EditorLevel : Level
 	
 	/// <summary>
 	/// Returns true while the left button is held. Press selects an item; release writes the
-	/// dragged position back through UpdateDB. Drag motion is also fed into the scroll speed.
+	/// dragged position back through UpdateDB. Drag motion that holds no item is fed into the
+	/// scroll speed.
 	/// </summary>
 	bool InputMouse ()
 	{
@@ -714,7 +715,9 @@ public class EditorLevel : Level
 			if (GameCtrl.Instance.items.speedBoost) {
 				delta2 *= 2;
 			}
-			speed -= delta2;
+			if (selectedItem == null || selectedItemType == SelectedItemType.None) {
+				speed -= delta2;
+			}
 			
 			return true;
 		}
@@ -808,7 +811,7 @@ public class EditorLevel : Level
 			selectedOffset.z = 0;
 			if (removeSelectedItem) {
 				removeSelectedItem = false;
-				Lane lane = selectedItem.parent.GetComponent<Lane> ();
+				Lane lane = selectedItem.GetComponentInParent<Lane> ();
 				Collectible collect = selectedItem.GetComponent<Collectible> ();
 				LevelData.Lane l = data.lanes [lane.id];
 				l.collectibles.RemoveAt (collect.id);
@@ -904,13 +907,16 @@ public class EditorLevel : Level
 	{
 		if (selectedItem != null) {
 			if (selectedItemType == SelectedItemType.Collectible) {
-				Lane lane = selectedItem.parent.GetComponent<Lane> ();
+				Lane lane = selectedItem.GetComponentInParent<Lane> ();
 				Collectible collect = selectedItem.GetComponent<Collectible> ();
 				EditorLevel el = GetComponent<EditorLevel> ();
 				LevelData.Lane l = el.Data.lanes [lane.id];
 				// Inverse of the build mapping: local x 0 gives (0 + 512) * 0.5 = 256. Both range
-				// ends get the same value, so a dragged item loses any random span.
+				// ends get the same value, so a dragged item loses any random span. An item riding
+				// a vehicle keeps its local x as is, as the build reads it.
 				l.collectibles [collect.id].range = new Vector2 (selectedItem.localPosition.x + 512, selectedItem.localPosition.x + 512) * 0.5f;
+				if (l.collectibles [collect.id].vehicleId >= 0)
+					l.collectibles [collect.id].range = new Vector2 (selectedItem.localPosition.x, selectedItem.localPosition.x);
 			} else if (selectedItemType == SelectedItemType.Powerup) {
 				Lane lane = selectedItem.parent.GetComponent<Lane> ();
 				PowerupItem collect = selectedItem.GetComponent<PowerupItem> ();

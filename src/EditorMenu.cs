@@ -65,6 +65,7 @@ public class EditorMenu : Menu
 		// Starts at -1 so the first page created becomes index 0. It is reset to 0 once all
 		// buttons are built.
 		pageIndex = -1;
+		pagesMoving = false;
 		pages = new List<GameObject>();
 		nextButton.SetActive(false);
 		previousButton.SetActive(false);
@@ -105,8 +106,8 @@ public class EditorMenu : Menu
 				{
 					x = 0;
 					// A page is full after 5 rows of 4, i.e. 20 buttons. The count check avoids
-					// opening a page when no level is left to place.
-					if (++y > 4 && buttonsInstantiated < levels.Count)
+					// opening a page when no level is left to place or the cap is reached.
+					if (++y > 4 && buttonsInstantiated < levels.Count && buttonsInstantiated < numberOfLevels)
 					{
 						// Create new page
 						++pageIndex;

@@ -55,6 +55,7 @@ public class LevelMenu : Menu
 		}
 		// -1 means no page exists yet; it stays -1 when the level list is empty.
 		pageIndex = -1;
+		pagesMoving = false;
 
 		// Create Pages
 		pages = new List<GameObject>();

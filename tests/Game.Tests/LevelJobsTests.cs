@@ -149,6 +149,9 @@ public class LevelJobsTests
 		Assert.Equal(page2, host.Do("tap LevelButton 21", "show"));
 		Assert.Contains("buttons: Next, Back", host.Do("tap Previous", "wait 1", "show"));
 		Assert.Contains("menu: shop", host.Do("tap LevelButton 9", "show"));
+		// Leaving during a slide: the grid opened again still slides.
+		host.Do("tap Back", "tap Next", "wait 0.1", "tap Back", "tap Play", "tap Next", "wait 1");
+		Assert.Contains("buttons: Previous, Back", host.Show());
 	}
 
 	[Fact]
