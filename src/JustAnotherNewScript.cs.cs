@@ -116,13 +116,16 @@ public class JustAnotherNewScript : MonoBehaviour
 		// GameID comes from Game, not from the JSON.
 		this.GameID = global::Ralvirel.Game.GameID;
 		// The prize list is turned back into JSON text so it can be mapped to the typed array.
-		// Only the first entry is kept, so an empty array makes the index throw.
+		// Only the first entry is kept; an empty array leaves the prize fields unset.
 		global::Ralvirel.RecentWeeklyPrize[] array = global::LitJson.JsonMapper.ToObject<global::Ralvirel.RecentWeeklyPrize[]>(jsonData["RecentWeeklyPrizes"].ToJson());
-		this.id = array[0].id;
-		this.notified = array[0].notified;
-		this.type = array[0].type;
-		this.prize = array[0].prize;
-		this.image = array[0].image;
+		if (array.Length > 0)
+		{
+			this.id = array[0].id;
+			this.notified = array[0].notified;
+			this.type = array[0].type;
+			this.prize = array[0].prize;
+			this.image = array[0].image;
+		}
 		global::LitJson.JsonData jsonData2 = jsonData["MembersProfile"];
 		// A missing, non-string or empty profile becomes "{}", an empty JSON object.
 		if (jsonData2.GetJsonType().Equals(global::LitJson.JsonType.String) && !string.IsNullOrEmpty((string)jsonData2))

@@ -247,6 +247,7 @@ public class MainMenu : Menu
 	{
 		GameCtrl.Instance.sessionID = string.Empty;
 		GameCtrl.Instance.memberID = 0;
+		PlayerPrefs.DeleteKey("SessionID");
 		logoutButton.SetActive(false);
 		yield return new WaitForSeconds(1.0f);
 		connectButton.SetActive(true);

@@ -34,8 +34,9 @@ public class Menu : MonoBehaviour
 	
 	public virtual void OnReturn(Menu menu)
 	{
-		// Saves the playback position in the clip container so it resumes there later.
-		if (clip != null)
+		// Saves the playback position in the clip container so it resumes there later, only
+		// while this menu's own clip is playing: another menu's track has its own position.
+		if (clip != null && music.clip == clip.clip)
 			clip.time = music.time;
 		gameObject.SetActive(true);
 	}

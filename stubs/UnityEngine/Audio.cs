@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's audio: named clips, sources that record what they play, the low-pass filter.
+// Stand-in for UnityEngine's audio: named clips, sources that record what they play and whose play position runs on, the low-pass filter.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -16,10 +16,12 @@ namespace UnityEngine
 		public AudioClip clip;
 		public float time;
 		public bool mute;
+		internal bool playing;
 
 		public void Play()
 		{
 			time = 0;
+			playing = true;
 			Record(clip);
 		}
 

@@ -70,6 +70,9 @@ namespace UnityEngine
 			Triggers();
 			Mouse();
 			Message("Update");
+			foreach (var a in Live<AudioSource>())
+				if (a.playing)
+					a.time += 1 / 30f;
 			foreach (var c in coroutines.ToArray())
 				if (!c.done && c.ran != frame && c.Ready())
 					c.Run();

@@ -38,7 +38,8 @@ public class AccountJobsTests
 	[Fact]
 	public void LoginNeedsBothFieldsShowsTheServiceErrorAndAppliesTheMembersData()
 	{
-		var host = Play.Start(Data(m => m.rewards = 40));
+		var data = Data(m => m.rewards = 40);
+		var host = Play.Start(data);
 		string empty = host.Do("tap Connect", "wait 0.2", "tap Login", "wait 0.5", "show");
 		Assert.Contains("menu: login", empty);
 		Assert.DoesNotContain("errorMessage", empty);
@@ -52,6 +53,8 @@ public class AccountJobsTests
 		Assert.Contains("text social: 30", shop);
 		host.Do("tap Back", "wait 1", "tap Back", "wait 1", "tap Logout", "wait 1.5");
 		Assert.Contains("Connect", host.Show());
+		// A later start stays logged out.
+		Assert.Contains("Connect", Play.Start(data).Show());
 	}
 
 	[Fact]
@@ -203,12 +206,17 @@ public class AccountJobsTests
 	[Fact]
 	public void MemberDataIsParsedWithDefaultsForNonStrings()
 	{
-		Play.Start();
+		var host = Play.Start();
 		var s = Engine.Objects.Select(o => o.GetComponent<JustAnotherNewScript>()).First(c => c != null);
 		Assert.Equal(new[] { "42", "Sam Sample", "sam", "Male", "120", "Ann", "default", "default", "7" },
 			new[] { s.mid, s.MembersName, s.Username, s.gender, s.MemberPoints, s.ReferrersName, s.Avatar, s.FullAvatar, s.GameID });
 		Assert.Equal(new[] { "0", "3", "0", "1", "0", "0" },
 			new[] { s.SponsorRewards, s.PrizeStarsLevel1, s.PrizeStarsLevel2, s.PrizeStarsLevel3, s.PrizeStarsLevel4, s.PrizeEntries });
 		Assert.Equal(new[] { "9", "0", "gems", "500", "default", "{}" }, new[] { s.id, s.notified, s.type, s.prize, s.image, s.MembersProfile });
+		// No recent weekly prize: the rest is still read.
+		var none = new GameObject("noPrize").AddComponent<JustAnotherNewScript>();
+		none.Json = System.Text.RegularExpressions.Regex.Replace(s.Json, @"""RecentWeeklyPrizes"":\[.*?\]", @"""RecentWeeklyPrizes"":[]");
+		host.Do("wait 0.1");
+		Assert.Equal(new[] { "42", "3", "{}" }, new[] { none.mid, none.PrizeStarsLevel1, none.MembersProfile });
 	}
 }

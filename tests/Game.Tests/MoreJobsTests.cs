@@ -252,7 +252,14 @@ public class MoreJobsTests
 		Assert.Contains("sounds: collect, horn, death1", host.Do("wait 9", "show"));
 		host.Do("wait 3");
 		Hop(host, 12);
-		Assert.Contains("music: city", host.Do("press endLevel OnButtonPlay", "press shop OnButtonPlay", "show"));
+		// The shop's jungle track goes on where it was left for the gem shop's menu track.
+		var music = MenuManager.Instance.shop.music;
+		host.Do("press endLevel OnButtonPlay", "wait 1");
+		float left = music.time;
+		host.Do("press shop OnMoreGems", "wait 5", "press gemShop OnButtonBack");
+		Assert.Equal("jungle", music.clip.name);
+		Assert.InRange(music.time, left, left + 0.2f);
+		Assert.Contains("music: city", host.Do("press shop OnButtonPlay", "show"));
 		Hop(host, 12);
 		host.Do("press endLevel OnButtonPlay", "press shop OnButtonPlay", "show");	// level 3 has a super jump
 		Hop(host, 12);
