@@ -437,8 +437,9 @@ public class BonusLevelMenu : Menu {
 					if (direction == newDirection) {
 						sameDirectionCounter++;
 					}
-					// While the counter is under 2, the pick is flipped and the counter cleared.
-					if (sameDirectionCounter < 2) {
+					// Once the same direction has come twice, the pick is flipped and the counter
+					// cleared.
+					if (sameDirectionCounter >= 2) {
 						sameDirectionCounter = 0;
 						newDirection = -newDirection;
 					}

@@ -478,9 +478,9 @@ public class Bunny : MonoBehaviour
 			if (angle < 0f) { angle = 360f +angle; }
 			// Example: a heading straight right gives angle 90, which becomes sector 2 here.
 			angle = (angle / 360f) * 8f;
-			// Maps the heading to one of eight 45-degree sectors clockwise from up; taking % 7
-			// before rounding folds angles near 360 back to 0, so the index stays within 0..7.
-			int ang = Mathf.RoundToInt(angle % 7f);
+			// Maps the heading to one of eight 45-degree sectors clockwise from up; taking % 8
+			// after rounding folds angles near 360 back to 0, so the index stays within 0..7.
+			int ang = Mathf.RoundToInt(angle) % 8;
 			anim = "s" + ang + "_jump";
 		}
 		else

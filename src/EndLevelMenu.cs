@@ -29,7 +29,7 @@ public class EndLevelMenu : Menu
         Level level = GameCtrl.Instance.level;
         LevelData data = level.Data;
 
-        if (GameCtrl.Instance.lastUserTime < data.lastUserTime)
+        if (GameCtrl.Instance.lastUserTime < data.bestUserTime)
         {
             newRecordSprite.SetActive(true);
         }
@@ -154,7 +154,7 @@ public class EndLevelMenu : Menu
 		    {
 		    	GameCtrl.Instance.selectedLevel++;
 		        SwitchTo(menuManager.main);
-				BonusLevelVariables.Instance = MapMenu.Instance.bonusLevels[GameCtrl.Instance.selectedLevel / 7];
+				BonusLevelVariables.Instance = MapMenu.Instance.bonusLevels[GameCtrl.Instance.selectedLevel / 6 - 1];
 		    	Call(menuManager.bonusLevel);
 		    }
 		}

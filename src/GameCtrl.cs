@@ -632,6 +632,7 @@ public class GameCtrl : MonoBehaviour {
 			}
 
 			Gems = profile.gems;
+			bonusLevelScores.Clear();
 			if (profile.bonusLevelScores != null)
 				bonusLevelScores.AddRange(profile.bonusLevelScores);		
 		}
@@ -656,13 +657,14 @@ public class GameCtrl : MonoBehaviour {
 		}
 		
 		try {
-			StreamReader reader = File.OpenText(filePath);
-			XmlSerializer serializer = new XmlSerializer(typeof(LevelList));
-			levels = serializer.Deserialize(reader) as LevelList;
-			reader.Close();
+			using (StreamReader reader = File.OpenText(filePath)) {
+				XmlSerializer serializer = new XmlSerializer(typeof(LevelList));
+				levels = serializer.Deserialize(reader) as LevelList;
+			}
 		}
 		catch {
-			// do nothing...
+			// The levels stay as they were.
+			return false;
 		}
 		return true;
 	}

@@ -46,8 +46,8 @@ public class MoreJobsTests
 	{
 		var host = Bonus();
 		Assert.Contains("text counter: 3", host.Show());
-		host.Do("wait 4", "drag 512 100 300 0");
-		Assert.True(BonusLevelMenu.Instance.bunny.transform.position.x > 250);
+		host.Do("wait 4", "drag 512 100 -300 0");
+		Assert.True(BonusLevelMenu.Instance.bunny.transform.position.x < -250);
 		var paused = host.Do("key Escape", "show");
 		Assert.Contains("text pausedText: Paused", paused);
 		var timer = paused.Split('\n').First(l => l.StartsWith("text timer: Time Left: "));
@@ -85,7 +85,7 @@ public class MoreJobsTests
 		host.Do("press main OnPlayGame", "tap 7", "wait 2", "tap Start");
 		Assert.Contains("menu: bonusTutorial", host.Show());
 		host.Do("press bonusTutorial OnStart");
-		for (int i = 0; i < 40; i++)
+		for (int i = 0; i < 30; i++)
 			BonusLevelMenu.Instance.GoodObjectCollected();
 		var second = host.Do("wait 36", "show");
 		Assert.Contains("text earnedGems: You earned         10 Gems", second);
