@@ -10,19 +10,10 @@ public class LevelJobsTests
 {
 	static readonly string[] finishLevel1 = { "tap hud", "swipe 0 200", "wait 0.5", "swipe 0 200", "wait 0.5", "swipe 0 200", "wait 2" };
 
-	// A data folder whose levels.xml (read by the editor's Load) is the game's levels with the given change.
-	static string LevelsData(Func<string, string> change)
-	{
-		var data = Play.NewData();
-		var xml = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "levels.xml"));
-		File.WriteAllText(Path.Combine(data, "levels.xml"), change(xml));
-		return data;
-	}
-
 	// The host at the main menu with every level unlocked through the editor's Load.
 	static Host Unlocked(bool grid = false)
 	{
-		var host = Play.Start(LevelsData(x => x.Replace("unlocked=\"No\"", "unlocked=\"Yes\"")), grid);
+		var host = Play.Start(Play.LevelsData(x => x.Replace("unlocked=\"No\"", "unlocked=\"Yes\"")), grid);
 		host.Do("tap Editor", "press editorMain OnLoad", "tap Back");
 		return host;
 	}
@@ -139,7 +130,7 @@ public class LevelJobsTests
 	public void Job4_GridPagesLockedLevelsAndShop()
 	{
 		var body = new Func<string, string>(x => x.Substring(0, x.IndexOf("  <Level ")) + string.Concat(Enumerable.Repeat(x.Substring(x.IndexOf("  <Level "), x.IndexOf("</LevelList>") - x.IndexOf("  <Level ")), 3)) + "</LevelList>");
-		var host = Play.Start(LevelsData(body), true);
+		var host = Play.Start(Play.LevelsData(body), true);
 		host.Do("tap Editor", "press editorMain OnLoad", "tap Back");
 		var page1 = host.Do("tap Play", "show");
 		Assert.Contains("buttons: Next, Back, LevelButton", page1);
@@ -173,7 +164,7 @@ public class LevelJobsTests
 	[Fact]
 	public void Job5_ShopKeeperOpensTheShopInTheRunAndTheRunGoesOnWithTheBuy()
 	{
-		var host = Play.Start(LevelsData(x => x.Replace("unlocked=\"No\"", "unlocked=\"Yes\"")));
+		var host = Play.Start(Play.LevelsData(x => x.Replace("unlocked=\"No\"", "unlocked=\"Yes\"")));
 		host.Do("tap Play", "tap Cancel", "tap Start", "tap Play");
 		host.Do(finishLevel1);
 		host.Do("tap Home", "tap Back", "tap Editor", "press editorMain OnLoad", "tap Back", "tap Play");

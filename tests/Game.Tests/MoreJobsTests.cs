@@ -200,20 +200,19 @@ public class MoreJobsTests
 	public void EditorDragsAndRemovesTheItemTappedThoughNotTheFirstOrOnAVehicle()
 	{
 		// Level 1's first lane with a second carrot at x -312 and two power-ups at x 288 and 388.
-		var data = Play.NewData();
 		string carrot = "<Item type=\"Mandatory\" vehicleId=\"-1\" start=\"256\" end=\"256\" />";
-		string xml = File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "Resources", "levels.xml"));
-		int at = xml.IndexOf(carrot) + carrot.Length;
-		xml = xml.Substring(0, at) + "<Item type=\"Mandatory\" vehicleId=\"-1\" start=\"100\" end=\"100\" /></Collectibles><Powerups>"
-			+ "<Item type=\"SuperJump\" start=\"400\" end=\"400\" /><Item type=\"SpeedBoost\" start=\"450\" end=\"450\" /></Powerups>"
-			+ xml.Substring(xml.IndexOf("</Collectibles>", at) + "</Collectibles>".Length);
-		File.WriteAllText(Path.Combine(data, "levels.xml"), xml);
+		var data = Play.LevelsData(x => {
+			int at = x.IndexOf(carrot) + carrot.Length;
+			return x.Substring(0, at) + "<Item type=\"Mandatory\" vehicleId=\"-1\" start=\"100\" end=\"100\" /></Collectibles><Powerups>"
+				+ "<Item type=\"SuperJump\" start=\"400\" end=\"400\" /><Item type=\"SpeedBoost\" start=\"450\" end=\"450\" /></Powerups>"
+				+ x.Substring(x.IndexOf("</Collectibles>", at) + "</Collectibles>".Length);
+		});
 		var host = Play.Start(data);
 		host.Do("press main OnEditor", "press editorMain OnLoad", "tap LevelButton 1", "tap Tools 1",
 			"drag 200 384 100 0", "press editor OnRemoveCar", "drag 900 384 0 0",
 			// Level 4's carrot rides its first log, at x -60, which faces right: its local x runs the other way.
 			"press editor OnBack", "tap LevelButton 4", "tap Tools 1", "drag 452 744 100 0", "press editor OnBack", "press editorMain OnSave");
-		xml = File.ReadAllText(Path.Combine(data, "levels.xml"));
+		string xml = File.ReadAllText(Path.Combine(data, "levels.xml"));
 		Assert.Contains(carrot + "\n        <Item type=\"Mandatory\" vehicleId=\"-1\" start=\"150\" end=\"150\" />", xml);
 		Assert.Contains("<Powerups>\n        <Item type=\"SuperJump\" start=\"400\" end=\"400\" />\n      </Powerups>", xml);
 		Assert.Contains("<Item type=\"Mandatory\" vehicleId=\"0\" start=\"-100\" end=\"-100\" />", xml);

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -14,6 +15,15 @@ static class Play
 		string dir = Path.Combine(Path.GetTempPath(), "game-tests", Path.GetRandomFileName());
 		Directory.CreateDirectory(dir);
 		return dir;
+	}
+
+	/// <summary>A data folder whose levels.xml (read by the editor's Load) is the game's levels with the given change.</summary>
+	public static string LevelsData(Func<string, string> change)
+	{
+		var data = NewData();
+		var xml = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "levels.xml"));
+		File.WriteAllText(Path.Combine(data, "levels.xml"), change(xml));
+		return data;
 	}
 
 	/// <summary>The host on data (a fresh folder when null), taken from the Title scene to the main menu.</summary>
