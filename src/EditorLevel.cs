@@ -914,9 +914,10 @@ public class EditorLevel : Level
 				// Inverse of the build mapping: local x 0 gives (0 + 512) * 0.5 = 256. Both range
 				// ends get the same value, so a dragged item loses any random span. An item riding
 				// a vehicle keeps its local x as is, as the build reads it.
-				l.collectibles [collect.id].range = new Vector2 (selectedItem.localPosition.x + 512, selectedItem.localPosition.x + 512) * 0.5f;
 				if (l.collectibles [collect.id].vehicleId >= 0)
 					l.collectibles [collect.id].range = new Vector2 (selectedItem.localPosition.x, selectedItem.localPosition.x);
+				else
+					l.collectibles [collect.id].range = new Vector2 (selectedItem.localPosition.x + 512, selectedItem.localPosition.x + 512) * 0.5f;
 			} else if (selectedItemType == SelectedItemType.Powerup) {
 				Lane lane = selectedItem.parent.GetComponent<Lane> ();
 				PowerupItem collect = selectedItem.GetComponent<PowerupItem> ();
