@@ -435,7 +435,7 @@ public class Bunny : MonoBehaviour
 		
 		// True means the move is allowed; any blocker overlapping the new position cancels both
 		// the move and the speed. Jumping ignores blockers.
-		bool deny = true;
+		bool canMove = true;
 		if (state != State.Jump)
 		{
 			for (int i = 0; i < blockers.Count; i++)
@@ -443,13 +443,13 @@ public class Bunny : MonoBehaviour
 				bunnyBounds.center = pos + colliderPosition;
 				if (bunnyBounds.Intersects(blockers[i].bounds))
 				{
-					deny = false;
+					canMove = false;
 					speed = Vector3.zero;
 				}
 			}
 		}
 		
-		if (deny)
+		if (canMove)
 		{
 			transform.position = pos;
 		}
@@ -508,7 +508,6 @@ public class Bunny : MonoBehaviour
 		}
 		
 		//adjust the camera
-		float width = Screen.width * (768f / 1024f);
 		float TOP = level.Length + level.transform.position.y - 384f;
 		float BOTTOM = level.transform.position.y + 384f;
 		Transform gameCamera = Camera.main.transform;
@@ -521,7 +520,6 @@ public class Bunny : MonoBehaviour
 	
 	void UpdateStates()
 	{
-		State before = state;
 		switch (state)
 		{
 		case State.Run:

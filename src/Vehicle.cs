@@ -71,13 +71,13 @@ public class Vehicle : MonoBehaviour
 			this.anim.Play();
 		}
 		Vector3 position = base.transform.position;
-		float num = this.Step;
+		float step = this.Step;
 		if (this.gctrl.items.slowTraffic && this.gctrl.bunny.lane == this.lane)
 		{
-			num *= 0.5f;
+			step *= 0.5f;
 		}
-		position.x += num;
-		if ((float)position.x * this.dir > this.edge)
+		position.x += step;
+		if (position.x * this.dir > this.edge)
 		{
 			position.x -= this.dir * this.edge * 2f;
 		}
