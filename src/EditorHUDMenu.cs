@@ -133,7 +133,7 @@ public class EditorHUDMenu : Menu
     /// </summary>
     public void SetVehicle0()
 	{
-		caller.SendMessage("OnVehicleResult", (int)0, SendMessageOptions.DontRequireReceiver);
+		caller.SendMessage("OnVehicleResult", 0, SendMessageOptions.DontRequireReceiver);
 	}
 
 	/// <summary>

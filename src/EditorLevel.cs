@@ -69,8 +69,6 @@ public class EditorLevel : Level
 	/// </summary>
 	public override void Create (LevelData ldata)
 	{
-		bool isEditor = GameCtrl.Instance.IsInEditor;
-		
 		Clear ();
 		
 		data = ldata;
@@ -478,14 +476,14 @@ public class EditorLevel : Level
 						default:
 							break;
 						}
-						Transform ot = (Transform)Instantiate (prefab);
-						ot.gameObject.AddComponent<BoxCollider> ();	
-						ot.parent = lnTrans;
-						ot.localPosition = new Vector3 (b.position, vehiclePos, -0.2f);
-						Blocker os = ot.GetComponent<Blocker> ();
-						os.id = j;
+						Transform bt = (Transform)Instantiate (prefab);
+						bt.gameObject.AddComponent<BoxCollider> ();	
+						bt.parent = lnTrans;
+						bt.localPosition = new Vector3 (b.position, vehiclePos, -0.2f);
+						Blocker bs = bt.GetComponent<Blocker> ();
+						bs.id = j;
 						// Blockers in the editor never hide the player.
-						os.canHideBunny = false;		
+						bs.canHideBunny = false;		
 					}
 				}
 			}
@@ -710,13 +708,13 @@ public class EditorLevel : Level
 			lastMousePos = p;
 			mouseMove += delta.magnitude;
 			
-			Vector3 delta2 = delta;
+			Vector3 scrollDelta = delta;
 			// With the speed boost item active, drag scrolls twice as fast.
 			if (GameCtrl.Instance.items.speedBoost) {
-				delta2 *= 2;
+				scrollDelta *= 2;
 			}
 			if (selectedItem == null || selectedItemType == SelectedItemType.None) {
-				speed -= delta2;
+				speed -= scrollDelta;
 			}
 			
 			return true;
@@ -748,11 +746,11 @@ public class EditorLevel : Level
 						Vector3 delta = touch.deltaPosition;
 						touchMove += delta.magnitude;
 
-						Vector3 delta2 = delta;
+						Vector3 scrollDelta = delta;
 						if (GameCtrl.Instance.items.speedBoost) {
-							delta2 *= 2;
+							scrollDelta *= 2;
 						}
-						speed -= delta2;
+						speed -= scrollDelta;
 
 						return true;
 					}
@@ -827,9 +825,9 @@ public class EditorLevel : Level
 			if (removeSelectedItem) {
 				removeSelectedItem = false;
 				Lane lane = selectedItem.parent.GetComponent<Lane> ();
-				PowerupItem collect = selectedItem.GetComponent<PowerupItem> ();
+				PowerupItem powerup = selectedItem.GetComponent<PowerupItem> ();
 				LevelData.Lane l = data.lanes [lane.id];
-				l.powerups.RemoveAt (collect.id);
+				l.powerups.RemoveAt (powerup.id);
 				ReCreate ();
 				
 				MenuManager.Instance.editor.SendMessage ("OnPowerupRemoved", SendMessageOptions.DontRequireReceiver);
@@ -842,9 +840,9 @@ public class EditorLevel : Level
 			if (removeSelectedItem) {
 				removeSelectedItem = false;
 				Lane lane = selectedItem.parent.GetComponent<Lane> ();
-				Obstacle obj = selectedItem.GetComponent<Obstacle> ();
+				Obstacle obstacle = selectedItem.GetComponent<Obstacle> ();
 				LevelData.Lane l = data.lanes [lane.id];
-				l.obstacles.RemoveAt (obj.id);
+				l.obstacles.RemoveAt (obstacle.id);
 				ReCreate ();
 				
 				MenuManager.Instance.editor.SendMessage ("OnObstacleRemoved", SendMessageOptions.DontRequireReceiver);
@@ -876,9 +874,9 @@ public class EditorLevel : Level
 			if (removeSelectedItem) {
 				removeSelectedItem = false;
 				Lane lane = selectedItem.parent.GetComponent<Lane> ();
-				Blocker vehicle = selectedItem.GetComponent<Blocker> ();
+				Blocker blocker = selectedItem.GetComponent<Blocker> ();
 				LevelData.Lane l = data.lanes [lane.id];
-				l.blockers.RemoveAt (vehicle.id);
+				l.blockers.RemoveAt (blocker.id);
 				ReCreate ();
 				
 				MenuManager.Instance.editor.SendMessage ("OnBlockerRemoved", SendMessageOptions.DontRequireReceiver);
@@ -920,10 +918,10 @@ public class EditorLevel : Level
 					l.collectibles [collect.id].range = new Vector2 (selectedItem.localPosition.x + 512, selectedItem.localPosition.x + 512) * 0.5f;
 			} else if (selectedItemType == SelectedItemType.Powerup) {
 				Lane lane = selectedItem.parent.GetComponent<Lane> ();
-				PowerupItem collect = selectedItem.GetComponent<PowerupItem> ();
+				PowerupItem powerup = selectedItem.GetComponent<PowerupItem> ();
 				EditorLevel el = GetComponent<EditorLevel> ();
 				LevelData.Lane l = el.Data.lanes [lane.id];
-				l.powerups [collect.id].range = new Vector2 (selectedItem.localPosition.x + 512, selectedItem.localPosition.x + 512) * 0.5f;
+				l.powerups [powerup.id].range = new Vector2 (selectedItem.localPosition.x + 512, selectedItem.localPosition.x + 512) * 0.5f;
 			} else if (selectedItemType == SelectedItemType.Car) {
 				Lane lane = selectedItem.parent.GetComponent<Lane> ();
 				Vehicle vehicle = selectedItem.GetComponent<Vehicle> ();
@@ -935,22 +933,22 @@ public class EditorLevel : Level
 				// Blockers can come through the obstacle path too, so the component decides which
 				// list is written.
 				if (selectedItem.GetComponent<Blocker> ()) {
-					Blocker obj = selectedItem.GetComponent<Blocker> ();
+					Blocker blocker = selectedItem.GetComponent<Blocker> ();
 					EditorLevel el = GetComponent<EditorLevel> ();
 					LevelData.Lane l = el.Data.lanes [lane.id];
-					l.blockers [obj.id].position = selectedItem.localPosition.x;
+					l.blockers [blocker.id].position = selectedItem.localPosition.x;
 				} else {
-					Obstacle obj = selectedItem.GetComponent<Obstacle> ();
+					Obstacle obstacle = selectedItem.GetComponent<Obstacle> ();
 					EditorLevel el = GetComponent<EditorLevel> ();
 					LevelData.Lane l = el.Data.lanes [lane.id];
-					l.obstacles [obj.id].position = selectedItem.localPosition.x;
+					l.obstacles [obstacle.id].position = selectedItem.localPosition.x;
 				}
 			} else if (selectedItemType == SelectedItemType.Blocker) {
 				Lane lane = selectedItem.parent.GetComponent<Lane> ();
-				Blocker obj = selectedItem.GetComponent<Blocker> ();
+				Blocker blocker = selectedItem.GetComponent<Blocker> ();
 				EditorLevel el = GetComponent<EditorLevel> ();
 				LevelData.Lane l = el.Data.lanes [lane.id];
-				l.blockers [obj.id].position = selectedItem.localPosition.x;
+				l.blockers [blocker.id].position = selectedItem.localPosition.x;
 			}
 		}
 	}
