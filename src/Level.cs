@@ -179,7 +179,6 @@ public class Level : MonoBehaviour
 	//----------------------------------------------------------------
 	public virtual void Create(LevelData ldata)
 	{
-		bool inEditor = GameCtrl.Instance.IsInEditor;
 		// The bunny's blocker list is filled again below, so it is emptied first to stop colliders
 		// from a previous level staying in it.
 		GameCtrl.Instance.bunny.blockers.Clear();
@@ -198,19 +197,19 @@ public class Level : MonoBehaviour
 		GameObject prevGo = null;
 		// Lane type of the block before the current one, passed to AddTransition; it starts as
 		// Street so the first lane after the start block is compared with a street.
-		LevelData.Lane.Type ltype = LevelData.Lane.Type.Street;
-		LevelData.Lane.Type prevLType = LevelData.Lane.Type.Street;
+		LevelData.Lane.Type prevLaneType = LevelData.Lane.Type.Street;
+		LevelData.Lane.Type laneType = LevelData.Lane.Type.Street;
 		Transform laneT = null;
 		if (data.lanes != null)
 		{
 			for (int i = 0; i < data.lanes.Count; i++)
 			{
 				LevelData.Lane lane = data.lanes[i];
-				prevLType = lane.type;
+				laneType = lane.type;
 				// A lane type not in this switch leaves prefab null, and AddBlock then fails when
 				// it instantiates it.
 				Transform prefab = null;
-				switch (prevLType)
+				switch (laneType)
 				{
 					case LevelData.Lane.Type.Street:
 						prefab = roadPrefab;
@@ -286,13 +285,11 @@ public class Level : MonoBehaviour
 						break;
 				}
 
-				// lenBefore is not read anywhere below.
-				float lenBefore = length;
 				laneT = AddBlock(prefab, i, lane.@double);
 				GameObject go = laneT.gameObject;
 				gc.Add(go);
 
-				ltype = AddTransition(ltype, prevLType, laneT);
+				prevLaneType = AddTransition(prevLaneType, laneType, laneT);
 
 				Lane l = go.GetComponent<Lane>();
 				// fix bboxes
@@ -507,7 +504,7 @@ public class Level : MonoBehaviour
 		// lane was not a street.
 		laneT = AddBlock(finishPrefabs[(int)data.style], -1);
 		gc.Add(laneT.gameObject);
-		ltype = AddTransition(ltype, LevelData.Lane.Type.Street, laneT);
+		prevLaneType = AddTransition(prevLaneType, LevelData.Lane.Type.Street, laneT);
 	}
 
 	void AddVehicles(LevelData.Lane l, Transform lanet, Lane lane, List<Transform> vlist)

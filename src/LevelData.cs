@@ -261,9 +261,9 @@ public class LevelData
                 // doubled spaces; the Length filter drops them. float.Parse uses the current
                 // culture, so text written under a comma-decimal culture may not read back the
                 // same.
-                var array = value.Split(' ');
+                var pieces = value.Split(' ');
                 
-                positions = (from s in array where s.Length > 0 select float.Parse(s)).ToList();
+                positions = (from s in pieces where s.Length > 0 select float.Parse(s)).ToList();
             }
         }
 

@@ -43,9 +43,9 @@ public class LevelMenu : Menu
         int totalNumber = 30;
 		Clear();
 
-		List<LevelData> collection = GameCtrl.Instance.levels.list;
-		int count = collection.Count;
-		int num = 0;
+		List<LevelData> levels = GameCtrl.Instance.levels.list;
+		int count = levels.Count;
+		int buttonCount = 0;
 		
 		// Destroy Pages (if any)
 		if (pages != null)
@@ -73,19 +73,19 @@ public class LevelMenu : Menu
 
         if (count > 0 && levelButtonPrefab != null)
         {
-			int index = 0;
-			int index2 = 0;
-            for (int n = 0; n < collection.Count && num < totalNumber; n++)
+			int column = 0;
+			int row = 0;
+            for (int n = 0; n < levels.Count && buttonCount < totalNumber; n++)
             {
-                Transform transform = (Transform)UnityEngine.Object.Instantiate(this.levelButtonPrefab);
-                gc.Add(transform.gameObject);
-                transform.parent = pages[pageIndex].transform;
+                Transform buttonTransform = (Transform)UnityEngine.Object.Instantiate(this.levelButtonPrefab);
+                gc.Add(buttonTransform.gameObject);
+                buttonTransform.parent = pages[pageIndex].transform;
 				// Columns sit 180 apart starting at x -270, rows 100 apart starting at y 150;
-				// index 3, index2 4 gives (270, -250).
-				transform.localPosition = new Vector3(-270f+(index*180), 150f-(index2*100), 0f);
-                LevelButton button = transform.GetComponent<LevelButton>();
+				// column 3, row 4 gives (270, -250).
+				buttonTransform.localPosition = new Vector3(-270f+(column*180), 150f-(row*100), 0f);
+                LevelButton button = buttonTransform.GetComponent<LevelButton>();
                 button.target = base.gameObject;
-                button.Locked = !collection[n].isUnlocked;
+                button.Locked = !levels[n].isUnlocked;
                 if (button.Locked)
                 {
                     button.NumStars = 0;
@@ -95,11 +95,11 @@ public class LevelMenu : Menu
                 {
                     // Faster than bestTime earns three stars, faster than stdTime earns two,
                     // otherwise one.
-                    if (collection[n].bestUserTime < collection[n].bestTime)
+                    if (levels[n].bestUserTime < levels[n].bestTime)
                     {
                         button.NumStars = 3;
                     }
-                    else if (collection[n].bestUserTime < collection[n].stdTime)
+                    else if (levels[n].bestUserTime < levels[n].stdTime)
                     {
                         button.NumStars = 2;
                     }
@@ -109,14 +109,14 @@ public class LevelMenu : Menu
                     }
                 }
                 // LevelNo is one-based: the first button gets 1.
-                button.LevelNo = num += 1;
+                button.LevelNo = buttonCount += 1;
 				
-				if (++index > 3)
+				if (++column > 3)
 				{
-					index = 0;
+					column = 0;
 					// A new page is opened only after 20 buttons fill a page and more levels
 					// remain, so no empty trailing page is created.
-					if (++index2 > 4 && num < count)
+					if (++row > 4 && buttonCount < count)
 					{
 						pageIndex = pageIndex + 1;
 						GameObject pg = new GameObject();
@@ -124,7 +124,7 @@ public class LevelMenu : Menu
 						pg.transform.parent = this.transform;
 						pg.transform.localPosition = new Vector3(pageIndex*1000, 0, 0);
 						pages.Add(pg);
-						index2 = 0;
+						row = 0;
 
 						nextButton.SetActive(true);
 					}
@@ -145,8 +145,8 @@ public class LevelMenu : Menu
 	{
         if (level >= 0 && level < GameCtrl.Instance.levels.list.Count)
         {
-			List<LevelData> collection = GameCtrl.Instance.levels.list;
-			if (collection[level].isUnlocked)
+			List<LevelData> levels = GameCtrl.Instance.levels.list;
+			if (levels[level].isUnlocked)
 			{
 				GameCtrl.Instance.selectedLevel = level;
 				this.Call(menuManager.shop);

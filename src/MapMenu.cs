@@ -98,13 +98,13 @@ public class MapMenu : Menu
 					levelBtns[j].Unlocked = levelsList[i].isUnlocked;
 				i = i - 1;
 				// levelNumber -1 maps to bonus index 0, -2 to 1, and so on.
-				int differenceCheck = levelBtns[j].levelNumber * -1;
-				--differenceCheck;
-				if (GameCtrl.Instance.bonusLevelScores.Count > differenceCheck)
+				int bonusIndex = levelBtns[j].levelNumber * -1;
+				--bonusIndex;
+				if (GameCtrl.Instance.bonusLevelScores.Count > bonusIndex)
 				{
-					int TwoStarScore = bonusLevels[differenceCheck].twoStarScore;
-					int ThreeStarScore = bonusLevels[differenceCheck].threeStarScore;
-					int userScore = GameCtrl.Instance.bonusLevelScores[differenceCheck];
+					int TwoStarScore = bonusLevels[bonusIndex].twoStarScore;
+					int ThreeStarScore = bonusLevels[bonusIndex].threeStarScore;
+					int userScore = GameCtrl.Instance.bonusLevelScores[bonusIndex];
 					// Bonus stars go up with the score: 0 gives none, below twoStarScore one,
 					// below threeStarScore two, else three.
 					if (userScore == 0)
@@ -179,12 +179,12 @@ public class MapMenu : Menu
 		// index 12.
 		GameCtrl.Instance.selectedLevel = levelNumber * 7-levelNumber;
 		Debug.Log("Next level is "+GameCtrl.Instance.selectedLevel);
-		int userTime = 0;
+		int userScore = 0;
 		if (GameCtrl.Instance.bonusLevelScores.Count > levelIndex)
 		{
-			userTime = GameCtrl.Instance.bonusLevelScores[levelIndex];
+			userScore = GameCtrl.Instance.bonusLevelScores[levelIndex];
 		}
-        this.popup.PopUpBonus(levelNumber, userTime, stars);
+        this.popup.PopUpBonus(levelNumber, userScore, stars);
 	}
 	
 	/// <summary>

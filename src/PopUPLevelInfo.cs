@@ -34,7 +34,7 @@ public class PopUPLevelInfo : MonoBehaviour
 		// Times of 1.8E+5 or more are shown as not beaten. Others get one decimal, so 12.34 shows
 		// as "12.3s".
 		if(_bestTime < 1.8E+5f)
-			bestTime.text = "Best Time: "+string.Format("{0:N1}s",(float)_bestTime);
+			bestTime.text = "Best Time: "+string.Format("{0:N1}s",_bestTime);
 		else
 			bestTime.text = "Not Beaten Yet";
 		
