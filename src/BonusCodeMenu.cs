@@ -78,23 +78,23 @@ public class BonusCodeMenu : Menu
 		}
 		else
 		{
-			GameCtrl instance = GameCtrl.Instance;
-			instance.sessionID = obj.result.sid;
-			instance.memberID = int.Parse(obj.result.mid);
-			PlayerPrefs.SetString("mid", instance.memberID.ToString());
-			PlayerPrefs.SetString("SessionID", instance.sessionID);
-			PlayerPrefs.SetString("RefID", instance.Encrypt(this.ralvirelInput.Text));
-			string @string = PlayerPrefs.GetString("MemberProfile", "None");
-			if (!@string.Equals("None"))
+			GameCtrl game = GameCtrl.Instance;
+			game.sessionID = obj.result.sid;
+			game.memberID = int.Parse(obj.result.mid);
+			PlayerPrefs.SetString("mid", game.memberID.ToString());
+			PlayerPrefs.SetString("SessionID", game.sessionID);
+			PlayerPrefs.SetString("RefID", game.Encrypt(this.ralvirelInput.Text));
+			string json = PlayerPrefs.GetString("MemberProfile", "None");
+			if (!json.Equals("None"))
 			{
-				PlayerPrefs.SetString(instance.memberID.ToString(), @string);
+				PlayerPrefs.SetString(game.memberID.ToString(), json);
 				PlayerPrefs.DeleteKey("MemberProfile");
 			}
-			if (!instance.data.MembersProfile.receivedRegistrationBonus)
+			if (!game.data.MembersProfile.receivedRegistrationBonus)
 			{
-				instance.Gems += 250;
-				instance.data.MembersProfile.receivedRegistrationBonus = true;
-				instance.SaveGame();
+				game.Gems += 250;
+				game.data.MembersProfile.receivedRegistrationBonus = true;
+				game.SaveGame();
 			}
 			this.SwitchTo(this.menuManager.main);
 		}

@@ -117,18 +117,18 @@ public class JustAnotherNewScript : MonoBehaviour
 		this.GameID = global::Ralvirel.Game.GameID;
 		// The prize list is turned back into JSON text so it can be mapped to the typed array.
 		// Only the first entry is kept; an empty array leaves the prize fields unset.
-		global::Ralvirel.RecentWeeklyPrize[] array = global::LitJson.JsonMapper.ToObject<global::Ralvirel.RecentWeeklyPrize[]>(jsonData["RecentWeeklyPrizes"].ToJson());
-		if (array.Length > 0)
+		global::Ralvirel.RecentWeeklyPrize[] prizes = global::LitJson.JsonMapper.ToObject<global::Ralvirel.RecentWeeklyPrize[]>(jsonData["RecentWeeklyPrizes"].ToJson());
+		if (prizes.Length > 0)
 		{
-			this.id = array[0].id;
-			this.notified = array[0].notified;
-			this.type = array[0].type;
-			this.prize = array[0].prize;
-			this.image = array[0].image;
+			this.id = prizes[0].id;
+			this.notified = prizes[0].notified;
+			this.type = prizes[0].type;
+			this.prize = prizes[0].prize;
+			this.image = prizes[0].image;
 		}
-		global::LitJson.JsonData jsonData2 = jsonData["MembersProfile"];
+		global::LitJson.JsonData profileData = jsonData["MembersProfile"];
 		// A missing, non-string or empty profile becomes "{}", an empty JSON object.
-		if (jsonData2.GetJsonType().Equals(global::LitJson.JsonType.String) && !string.IsNullOrEmpty((string)jsonData2))
+		if (profileData.GetJsonType().Equals(global::LitJson.JsonType.String) && !string.IsNullOrEmpty((string)profileData))
 		{
 			this.MembersProfile = (string)jsonData["MembersProfile"];
 		}
