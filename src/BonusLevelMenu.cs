@@ -327,17 +327,17 @@ public class BonusLevelMenu : Menu {
 		List<GameObject> fruits = new List<GameObject>(goodObjectsPool);
 		List<GameObject> newFruits = new List<GameObject>();
 		for (int i = 0; i < goodObjectsPool.Length; i++) {
-			int unmanagedObjectIndex = Random.Range(0, fruits.Count);
-			newFruits.Add(fruits[unmanagedObjectIndex]);
-			fruits.Remove(fruits[unmanagedObjectIndex]);
+			int randomIndex = Random.Range(0, fruits.Count);
+			newFruits.Add(fruits[randomIndex]);
+			fruits.Remove(fruits[randomIndex]);
 		}
 		goodObjectsPool = newFruits.ToArray();
 		fruits = new List<GameObject>(feverFruitsPool);
 		newFruits = new List<GameObject>();
 		for (int i = 0; i < feverFruitsPool.Length; i++) {
-			int unmanagedObjectIndex = Random.Range(0, fruits.Count);
-			newFruits.Add(fruits[unmanagedObjectIndex]);
-			fruits.Remove(fruits[unmanagedObjectIndex]);
+			int randomIndex = Random.Range(0, fruits.Count);
+			newFruits.Add(fruits[randomIndex]);
+			fruits.Remove(fruits[randomIndex]);
 		}
 		feverFruitsPool = newFruits.ToArray();
 

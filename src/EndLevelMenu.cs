@@ -98,8 +98,8 @@ public class EndLevelMenu : Menu
         data.difficulty = Mathf.Clamp(data.difficulty, 1, 4);
         save.PrizeStarsLevel = data.difficulty;
 
-        float timeCur = (float)GameCtrl.Instance.lastUserTime;
-        float timeBest = (float)GameCtrl.Instance.bestUserTime;
+        float timeCur = GameCtrl.Instance.lastUserTime;
+        float timeBest = GameCtrl.Instance.bestUserTime;
 
         foreach (tk2dSprite star in this.stars)
         {

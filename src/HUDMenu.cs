@@ -88,8 +88,8 @@ public class HUDMenu : Menu
 
     public void MoveTo(Vector3 pos)
     {
-        var ht = dpad.localPosition;
-        var lpos = ScreenToLocal(pos) - ht;
+        var dpadCenter = dpad.localPosition;
+        var lpos = ScreenToLocal(pos) - dpadCenter;
         float mag = lpos.magnitude;
         lpos.Normalize();
         // Keeps the direction but caps the knob's distance from the joystick centre at 30 units: a
